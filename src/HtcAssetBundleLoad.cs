@@ -7,6 +7,27 @@ public class HtcAssetBundleLoad {
 
     private const string Headstr = "file:///";
     /// <summary>
+    /// Loads the asset named after the bundle file ("ui.main.assetbundle" holds "ui.main") from
+    /// path and hands it to callback. A missing file or a name without ".assetbundle" logs an
+    /// error and calls nothing back.
+    /// </summary>
+    public static void LoadAssetBundle<T>(string path, string name, Action<T> callback) where T : UnityEngine.Object {
+        string file = Path.Combine(path, name);
+        if (!IsAssetboundleResExist(file)) {
+            Debug.LogError(string.Format("Error: Asset bundle not found: \"{0}\".", file));
+            return;
+        }
+        string assetName = GetAssetName(name);
+        if (assetName == null) {
+            return;
+        }
+        AssetBundle ab = AssetBundle.LoadFromFile(file);
+        T asset = ab.LoadAsset<T>(assetName);
+        ab.Unload(false);
+        callback(asset);
+    }
+
+    /// <summary>
     /// Strips a trailing ".assetbundle" and keeps any earlier dots, e.g. "ui.main.assetbundle"
     /// gives "ui.main"; returns null and logs an error when the suffix is missing.
     /// </summary>
