@@ -269,7 +269,7 @@ namespace SRDeviceSteamVR
             yield return new WaitForSeconds(0.1f);
             Debug.Log("m_root:" + m_root);
             Debug.Log(m_root.transform.Find("Rotater").transform.Find("Slider").transform.Find("Camera (eye)"));
-            m_resGo.transform.SetParent(m_root.transform.Find("Rotater").transform.Find("Slider").transform.Find("Camera (eye)"), false);
+            m_resGo.transform.SetParent(m_root.transform.Find("Rotater/Slider/Camera (head)/Camera (eye)"), false);
         }
 
         /// <summary>
