@@ -46,6 +46,7 @@ public class DeviceTests : IDisposable
             SteamVR_Controller.Input(2).SetPress(button, false);
         }
         Console.SetError(m_stderr);
+        Time.unscaledDeltaTime = 1f / 90f;
         SRVLInputManager.ResFileManager.ConfigRootPath = Application.streamingAssetsPath;
         Directory.Delete(m_configRoot, true);
     }
@@ -295,7 +296,6 @@ public class DeviceTests : IDisposable
         }
 
         Assert.Equal(3, device.hapticPulseCount - before);
-        Time.unscaledDeltaTime = 1f / 90f;
     }
 
     [Fact]

@@ -34,8 +34,6 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) => From(a.ToNumerics() - b.ToNumerics());
         internal static Vector3 Scale(Vector3 a, Vector3 b) => From(a.ToNumerics() * b.ToNumerics());
         internal static Vector3 Descale(Vector3 a, Vector3 b) => From(a.ToNumerics() / b.ToNumerics());
-
-        public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
     }
 
     public struct Quaternion
