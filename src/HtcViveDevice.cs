@@ -84,15 +84,15 @@ public class HtcViveDevice {
     }
 
     public bool GetKey(VLKeyCode key) {
-        return m_keyState.TryGetValue(key, out bool pressed) && pressed;
+        return m_keyState.GetValueOrDefault(key);
     }
 
     public bool GetKeyDown(VLKeyCode key) {
-        return GetKey(key) && !(m_lastKeyState.TryGetValue(key, out bool pressed) && pressed);
+        return GetKey(key) && !m_lastKeyState.GetValueOrDefault(key);
     }
 
     public bool GetKeyUp(VLKeyCode key) {
-        return !GetKey(key) && m_lastKeyState.TryGetValue(key, out bool pressed) && pressed;
+        return !GetKey(key) && m_lastKeyState.GetValueOrDefault(key);
     }
 
     public bool GetKey(string keyName) {
