@@ -270,6 +270,8 @@ public class DeviceTests : IDisposable
     public void Frame_update_gives_each_pad_its_model()
     {
         WriteBundle("GamePad1.assetbundle", "Wand");
+        typeof(SRVLInputManager).GetField("s_activeDevicePartManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        DependencyInjection.Container.ResolveKeyed<ISRDeviceInputBase>("HtcViveInput").Update();
         Start();
         Frame();
 
@@ -324,6 +326,11 @@ public class DeviceTests : IDisposable
         GameObject replaced = null;
 
         pad.ChangePadModel(model, previous => replaced = previous);
+        ISRDeviceGamePad unread = DependencyInjection.Container.ResolveKeyed<ISRDeviceGamePad>("HtcViveInput");
+        unread.ID = 2;
+        var shield = new GameObject("Shield");
+        unread.ChangePadModel(shield, previous => { });
+        Assert.Same(Pad(2).gameobject.transform, shield.transform.parent);
         pad.SetModelLocalPositon(new Vector3(0, 0, 1));
         pad.SetModelLocalRotation(new Vector3(0, 90, 0));
         pad.SetModelLocalScate(new Vector3(2, 2, 2));

@@ -243,6 +243,7 @@ namespace SRDeviceSteamVR
 			m_device = SteamVR_Controller.Input(GetControlIndex(gameobject.transform));
 
 			m_duringtime = time;
+			m_timer = 0;
 			// Values outside 0–65535 wrap around; 70000 becomes 4464.
 			m_strength = (ushort)strength;
 			m_shockStatus = true;
@@ -304,7 +305,7 @@ namespace SRDeviceSteamVR
 			{
 				if (_curModel == null)
 				{
-					_curModel = _gameobject.transform.Find("Model").gameObject;
+					_curModel = gameobject.transform.Find("Model").gameObject;
 				}
 				_prevModel = _curModel;
 				if (_prevModel != null)
@@ -314,7 +315,7 @@ namespace SRDeviceSteamVR
 				}
 
 				_curModel = abObject;
-				_curModel.transform.SetParent(_gameobject.transform, false);
+				_curModel.transform.SetParent(gameobject.transform, false);
 				_curModel.transform.localPosition = Vector3.zero;
 				_curModel.transform.localRotation = Quaternion.identity;
 

@@ -103,9 +103,9 @@ namespace Tomato.VRDevice.HTC {
             // buttons.
             HtcViveDevice.Instance.UpdateControllerHandleState();
 
-            // When no active part manager exists the collection is null and foreach throws.
+            // When no active part manager exists there are no gamepads to process.
             foreach (var gamePad in
-                SRInputDeviceLib.SRVLInputManager.GetActiveDevicePartManager()?.GetDevicePartsByType<ISRDeviceGamePad>()) {
+                SRInputDeviceLib.SRVLInputManager.GetActiveDevicePartManager()?.GetDevicePartsByType<ISRDeviceGamePad>() ?? new List<ISRDeviceGamePad>()) {
                 ((ISRDeviceGamePad) gamePad).Process();
             }
         }
