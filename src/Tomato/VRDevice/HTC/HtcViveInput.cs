@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Autofac;
 using SRInputDeviceLib;
 using UnityEngine;
-using Component = UnityEngine.Component;
 
 namespace Tomato.VRDevice.HTC {
     public class HTCKeyCodeInfo {
@@ -30,7 +29,7 @@ namespace Tomato.VRDevice.HTC {
 
     [Register(typeof(ISRDeviceInputBase), keyed: "HtcViveInput")]
     public class HtcViveInput : SRDeviceInputBase {
-        SRInputDeviceLib.ISRDeviceMainInput m_HTCCamera;
+        ISRDeviceMainInput m_HTCCamera;
 
         public override void Init() {
             base.Init();
@@ -41,19 +40,17 @@ namespace Tomato.VRDevice.HTC {
             base.InitDefault();
             // Registration order matters: main input, key codes, cursor, then left and right
             // gamepads; each call is skipped when no active part manager exists.
-            SRVLInputManager.GetActiveDevicePartManager()?.AddDevicePart(Autofac.ResolutionExtensions.ResolveKeyed<ISRDeviceMainInput>(
-                Autofac.DependencyInjection.Container, "HtcViveInput"));
-            var keyCode = Autofac.ResolutionExtensions.ResolveKeyed<ISRDeviceKeyCode>(Autofac.DependencyInjection.Container,
-                "HtcViveInput");
+            SRVLInputManager.GetActiveDevicePartManager()?.AddDevicePart(DependencyInjection.Container.ResolveKeyed<ISRDeviceMainInput>("HtcViveInput"));
+            var keyCode = DependencyInjection.Container.ResolveKeyed<ISRDeviceKeyCode>("HtcViveInput");
             SRVLInputManager.GetActiveDevicePartManager()?.AddDevicePart(keyCode);
-            cursorPart = Autofac.ResolutionExtensions.Resolve<ISRCursor>(Autofac.DependencyInjection.Container);
+            cursorPart = DependencyInjection.Container.Resolve<ISRCursor>();
             SRVLInputManager.GetActiveDevicePartManager()?.AddDevicePart(cursorPart);
             // Both gamepads are resolved under the same key, and only the assigned ID tells them
             // apart: 1 is left, 2 is right, matching GetControllerIndex.
-            var leftGamePad = Autofac.ResolutionExtensions.ResolveKeyed<ISRDeviceGamePad>(Autofac.DependencyInjection.Container, "HtcViveInput");
+            var leftGamePad = DependencyInjection.Container.ResolveKeyed<ISRDeviceGamePad>("HtcViveInput");
             leftGamePad.ID = 1;
             SRVLInputManager.GetActiveDevicePartManager()?.AddDevicePart(leftGamePad);
-            var rightGamePad = Autofac.ResolutionExtensions.ResolveKeyed<ISRDeviceGamePad>(Autofac.DependencyInjection.Container, "HtcViveInput");
+            var rightGamePad = DependencyInjection.Container.ResolveKeyed<ISRDeviceGamePad>("HtcViveInput");
             rightGamePad.ID = 2;
             SRVLInputManager.GetActiveDevicePartManager()?.AddDevicePart(rightGamePad);
             // The setter runs SetPCKeyCode again after the parts are registered; it has no
@@ -63,12 +60,12 @@ namespace Tomato.VRDevice.HTC {
 
         public override string VRSdkName => "OpenVR";
 
-        public override SRInputDeviceLib.ISRDeviceMainInput deviceMainInput {
+        public override ISRDeviceMainInput deviceMainInput {
             get {
                 // Cached on first successful lookup; stays null and retries on each call while no
                 // manager or main input part is available.
                 if (m_HTCCamera == null) {
-                    m_HTCCamera = SRInputDeviceLib.SRVLInputManager.GetActiveDevicePartManager()?.GetDevicePartByType<ISRDeviceMainInput>();
+                    m_HTCCamera = SRVLInputManager.GetActiveDevicePartManager()?.GetDevicePartByType<ISRDeviceMainInput>();
                 }
 
                 return m_HTCCamera;
@@ -105,8 +102,8 @@ namespace Tomato.VRDevice.HTC {
 
             // When no active part manager exists there are no gamepads to process.
             foreach (var gamePad in
-                SRInputDeviceLib.SRVLInputManager.GetActiveDevicePartManager()?.GetDevicePartsByType<ISRDeviceGamePad>() ?? new List<ISRDeviceGamePad>()) {
-                ((ISRDeviceGamePad) gamePad).Process();
+                SRVLInputManager.GetActiveDevicePartManager()?.GetDevicePartsByType<ISRDeviceGamePad>() ?? new List<ISRDeviceGamePad>()) {
+                gamePad.Process();
             }
         }
 
