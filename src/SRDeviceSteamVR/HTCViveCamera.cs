@@ -19,7 +19,7 @@ namespace SRDeviceSteamVR
         /// The instantiated rig is renamed to this, and GetName reports it.
         /// </summary>
         const string ROOTNAME = "[SRCameraRoot]";
-        const string CAMETATAG = "MainCamera";
+        const string CAMERATAG = "MainCamera";
 
         GameObject m_root;
         GameObject m_slider;
@@ -236,18 +236,17 @@ namespace SRDeviceSteamVR
                 m_root.name = ROOTNAME;
                 // Runs before DontDestroyOnLoad and before SteamVR_Render is moved, so the
                 // controllers are active as soon as the root exists.
-                LoadingCameraRigScritp(m_root.transform);
+                LoadingCameraRigScript(m_root.transform);
                 GameObject.DontDestroyOnLoad(m_root);
                 // Moving SteamVR_Render under the root lets it survive scene loads along with the
                 // rig, and Destroy removes it with the root.
                 SteamVR_Render.instance.transform.SetParent(m_root.transform);
 
-                InputAssetLoader.LoadCameraResource((camreaRes) =>
+                InputAssetLoader.LoadCameraResource((cameraRes) =>
                 {
-                    if (camreaRes != null)
+                    if (cameraRes != null)
                     {
-                        Transform tEye = m_root.transform.Find("Rotater").transform.Find("Slider").transform.Find("Camera (eye)");
-                        m_resGo = camreaRes;
+                        m_resGo = cameraRes;
                         // This class is not a MonoBehaviour, so the coroutine is run on
                         // EventSystem.current. That requires an EventSystem in the scene at this
                         // point.
@@ -277,7 +276,7 @@ namespace SRDeviceSteamVR
         /// already in effect when that component initialises. Both controllers under Rotater are
         /// then activated.
         /// </summary>
-        static void LoadingCameraRigScritp(Transform cameraRig)
+        static void LoadingCameraRigScript(Transform cameraRig)
         {
             SteamVR_ControllerManager.ShowPlayArea = false;
             cameraRig.gameObject.AddComponent<SteamVR_ControllerManager>();
