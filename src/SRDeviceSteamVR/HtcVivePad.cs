@@ -30,7 +30,7 @@ namespace SRDeviceSteamVR
 		    {
 			    if (inputAssetLoader == null)
 			    {
-				    inputAssetLoader = DependencyInjection.Container.ResolveKeyed<ISRInputAssetLoader>(SRInputDeviceLib.SRVLInputManager.GetcurrentAssetLoaderKey());
+				    inputAssetLoader = DependencyInjection.Container.ResolveKeyed<ISRInputAssetLoader>(SRVLInputManager.GetcurrentAssetLoaderKey());
 			    }
 			    return inputAssetLoader;
 		    }
